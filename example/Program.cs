@@ -21,8 +21,9 @@ foreach (string name in new[] { "Club", "Torch", "Hammer", "Repair kit", "Stone 
     ObjectDB.instance.m_recipes.Add(new Recipe { m_item = new ItemDrop(name), m_craftingStation = workbench, m_noCraftOnlyUpgrade = name == "Repair kit" });
 }
 Player.m_localPlayer.m_knownRecipes.UnionWith(new[] { "Club", "Torch", "Hammer", "Repair kit" });
-Game.instance = new Game { m_playerProfile = new PlayerProfile() };
-Game.instance.GetPlayerProfile().IncrementStatItemCraft("Club");
+PlayerProfile profile = new PlayerProfile();
+Game.instance = new Game { m_playerProfile = profile };
+profile.IncrementStatItemCraft("Club");
 
 InventoryGui gui = new GameObject("InventoryGui").AddComponent<InventoryGui>();
 gui.Show();
@@ -30,11 +31,11 @@ Transform tabRow = gui.m_tabCraft.transform.parent;
 tabRow.GetComponentsInChildren<Button>(false).Single(tab => tab.name == "CraftTracker_NotCraftedTab").onClick.Invoke();
 Print("On the new tab");
 
-Game.instance.GetPlayerProfile().IncrementStatItemCraft("Torch");
+profile.IncrementStatItemCraft("Torch");
 gui.Update();
 Print("After crafting a torch");
 
-Game.instance.GetPlayerProfile().IncrementStatItemCraft("Hammer");
+profile.IncrementStatItemCraft("Hammer");
 gui.Update();
 Print("After crafting a hammer");
 
